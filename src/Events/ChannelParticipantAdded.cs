@@ -1,0 +1,6 @@
+namespace EvraNix.Chat.Events;
+
+public record ChannelParticipantAdded
+{
+    public ParticipantId ParticipantId { get; init; }
+}

@@ -1,0 +1,18 @@
+// The browser side of ChatInput: the Enter-sends preference and the composer's draft in localStorage.
+
+/** Enter sends where the primary pointer is fine (a mouse); on a touch screen it makes a new line. */
+export function enterSends() {
+    return !window.matchMedia('(pointer: coarse)').matches;
+}
+
+export function loadDraft(key) {
+    return localStorage.getItem(key);
+}
+
+export function saveDraft(key, value) {
+    localStorage.setItem(key, value);
+}
+
+export function clearDraft(key) {
+    localStorage.removeItem(key);
+}
