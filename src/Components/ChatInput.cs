@@ -15,7 +15,6 @@ public class ChatInput : ComponentBase, IAsyncDisposable
     
     private string _inputText = string.Empty;
     private ElementReference _textArea;
-    private bool _shouldPreventDefault;
     private IJSObjectReference? _module;
     /// <summary>
     /// Stays true until an explicit EnterSends parameter or the browser's answer replaces it.
@@ -59,7 +58,9 @@ public class ChatInput : ComponentBase, IAsyncDisposable
         __builder.AddAttribute(9, "value", _inputText);
         __builder.AddAttribute(10, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, OnInput));
         __builder.AddAttribute(11, "onkeydown", EventCallback.Factory.Create<KeyboardEventArgs>(this, OnKeyDown));
-        Microsoft.AspNetCore.Components.Web.WebRenderTreeBuilderExtensions.AddEventPreventDefaultAttribute(__builder, 12, "onkeydown", _shouldPreventDefault);
+        // The browser keeps Enter's newline out of the box when this is set (chat-panel.js): a preventDefault
+        // decided here, after the key went down, would come one key too late.
+        __builder.AddAttribute(12, "data-chat-enter-sends", _enterSends);
         __builder.AddElementReferenceCapture(13, (__value) => { _textArea = __value; });
         __builder.CloseElement();
         __builder.AddMarkupContent(14, "\n\n    ");
@@ -180,14 +181,11 @@ public class ChatInput : ComponentBase, IAsyncDisposable
 
     private async Task OnKeyDown(KeyboardEventArgs e)
     {
-        // Reset on every keydown so that only Enter-to-send suppresses the textarea's default.
-        _shouldPreventDefault = false;
         // FEATURE_FD: Enter sends; Shift+Enter falls through to the textarea's default and inserts a
         // newline. Sending is click/Enter — never onblur/onchange, so a scroll, focus loss, navigation or
         // pane switch with half-typed text cannot deliver a message nobody decided to send.
         if (e.Key == "Enter" && !e.ShiftKey && _enterSends)
         {
-            _shouldPreventDefault = true;
             await SendMessage();
         }
         else if (e.Key == "Escape")

@@ -16,3 +16,9 @@ export function saveDraft(key, value) {
 export function clearDraft(key) {
     localStorage.removeItem(key);
 }
+
+// Enter-to-send is cancelled here, as the key goes down; ChatInput marks the composer when Enter sends.
+document.addEventListener('keydown', e => {
+    if (e.key === 'Enter' && !e.shiftKey && e.target.matches?.('[data-chat-composer][data-chat-enter-sends]'))
+        e.preventDefault();
+});
