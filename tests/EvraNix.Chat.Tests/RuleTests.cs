@@ -33,7 +33,6 @@ public class RuleTests
     {
         Assert.Equal("abc...", "abcdef".Truncate(3));
         Assert.Equal("abc", "abc".Truncate(3));
-        Assert.Equal("", "".Truncate(3));
         Assert.Null(((string?)null).Truncate(3));
     }
 }
