@@ -56,8 +56,12 @@ public class ChatInput : ComponentBase, IAsyncDisposable
         __builder.AddAttribute(7, "data-chat-composer");
         __builder.AddAttribute(8, "rows", "1");
         __builder.AddAttribute(9, "value", _inputText);
+        // Both events tell the renderer what the box holds in the browser, so a later render does not write older
+        // text back over keys typed since.
         __builder.AddAttribute(10, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, OnInput));
+        __builder.SetUpdatesAttributeName("value");
         __builder.AddAttribute(11, "onkeydown", EventCallback.Factory.Create<KeyboardEventArgs>(this, OnKeyDown));
+        __builder.SetUpdatesAttributeName("value");
         // The browser keeps Enter's newline out of the box when this is set (chat-panel.js): a preventDefault
         // decided here, after the key went down, would come one key too late.
         __builder.AddAttribute(12, "data-chat-enter-sends", _enterSends);

@@ -5,8 +5,10 @@ using EvraNix.Chat.ReadModels;
 using EvraNix.Chat.Rendering;
 using MicroPlumberd;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.RenderTree;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
 using MudBlazor.Services;
 
 namespace EvraNix.Chat.Tests;
@@ -94,6 +96,22 @@ public class ComponentTests : BunitContext, IAsyncLifetime
     }
 
     [Fact]
+    public async Task ChatInput_never_writes_back_what_the_browser_already_holds()
+    {
+        // Each event carries the box as the browser held it; Enter's comes after chat-panel.js emptied the box.
+        // A render that wrote any of it back would arrive late, over keys typed since.
+        var sent = new List<string>();
+        await using var renderer = new BoxRenderer(Services);
+        var id = await renderer.RenderAsync<ChatInput>(new() { [nameof(ChatInput.OnSend)] = EventCallback.Factory.Create<string>(this, sent.Add) });
+
+        await renderer.DispatchAsync(id, "oninput", "hi", new ChangeEventArgs { Value = "hi" });
+        await renderer.DispatchAsync(id, "onkeydown", "", Key("Enter"));
+
+        Assert.Equal(["hi"], sent);
+        Assert.Empty(renderer.ValueWrites);
+    }
+
+    [Fact]
     public void ChatInput_loads_a_draft_once_per_key_saves_on_input_and_clears_on_send()
     {
         _module.Setup<string?>("loadDraft", i => (string?)i.Arguments[0] == "b").SetResult("stored for b");
@@ -161,4 +179,37 @@ public class ComponentTests : BunitContext, IAsyncLifetime
         item.Click();
         Assert.Equal(Channel, selected);
     }
+}
+
+/// <summary>Renders as a browser's renderer would, recording each value that a render batch writes into an element.</summary>
+internal sealed class BoxRenderer(IServiceProvider services) : Renderer(services, NullLoggerFactory.Instance)
+{
+    public List<object?> ValueWrites { get; } = new();
+    public override Dispatcher Dispatcher { get; } = Dispatcher.CreateDefault();
+
+    protected override void HandleException(Exception exception) => throw exception;
+
+    protected override Task UpdateDisplayAsync(in RenderBatch batch)
+    {
+        for (var i = 0; i < batch.UpdatedComponents.Count; i++)
+            foreach (var edit in batch.UpdatedComponents.Array[i].Edits)
+                if (edit.Type == RenderTreeEditType.SetAttribute && batch.ReferenceFrames.Array[edit.ReferenceFrameIndex].AttributeName == "value")
+                    ValueWrites.Add(batch.ReferenceFrames.Array[edit.ReferenceFrameIndex].AttributeValue);
+        return Task.CompletedTask;
+    }
+
+    public Task<int> RenderAsync<T>(Dictionary<string, object?> parameters) where T : IComponent => Dispatcher.InvokeAsync(async () =>
+    {
+        var id = AssignRootComponentId(InstantiateComponent(typeof(T)));
+        await RenderRootComponentAsync(id, ParameterView.FromDictionary(parameters));
+        return id;
+    });
+
+    /// <summary>Raises the component's own handler for the event, with the box's value as the browser sends it.</summary>
+    public Task DispatchAsync(int componentId, string eventName, string boxValue, EventArgs args) => Dispatcher.InvokeAsync(() =>
+    {
+        var frames = GetCurrentRenderTreeFrames(componentId);
+        var handler = frames.Array.Take(frames.Count).First(f => f.FrameType == RenderTreeFrameType.Attribute && f.AttributeName == eventName);
+        return DispatchEventAsync(handler.AttributeEventHandlerId, new EventFieldInfo { ComponentId = componentId, FieldValue = boxValue }, args);
+    });
 }
