@@ -18,11 +18,12 @@ export function clearDraft(key) {
 }
 
 // Enter-to-send is handled here too, as the key goes down and before Blazor reads the box: the newline stays
-// out and the box empties at once, so what is typed next is kept however long the send takes. ChatInput marks
-// the composer when Enter sends and sends the text it already holds.
+// out and a box with text to send empties at once, so what is typed next is kept however long the send takes.
+// Blank text stays, as ChatInput neither sends nor clears it. ChatInput marks the composer when Enter sends and
+// sends the text it already holds.
 document.addEventListener('keydown', e => {
     if (e.key === 'Enter' && !e.shiftKey && e.target.matches?.('[data-chat-composer][data-chat-enter-sends]')) {
         e.preventDefault();
-        e.target.value = '';
+        if (e.target.value.trim()) e.target.value = '';
     }
 }, true);
