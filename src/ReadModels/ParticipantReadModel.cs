@@ -32,6 +32,9 @@ public class ParticipantReadModel : INotifyPropertyChanged, IEventHandler, IType
         var id = m.StreamId<ParticipantId>();
         // Re-registration updates the existing entity in place, so holders of it see the change.
         var entity = _indexById.GetOrAdd(id, _ => new ParticipantEntity { Id = id });
+        // The former address stops finding this participant, unless a later registration took it over.
+        if (!string.IsNullOrWhiteSpace(entity.Email))
+            _idByEmail.TryRemove(new KeyValuePair<string, ParticipantId>(entity.Email.ToLowerInvariant(), id));
         // A null e-mail is stored as empty.
         entity.Email = ev.Email ?? string.Empty;
         entity.Name = ev.Name;
