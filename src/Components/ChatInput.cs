@@ -19,7 +19,7 @@ public class ChatInput : ComponentBase, IAsyncDisposable
     /// <summary>
     /// Stays true until an explicit EnterSends parameter or the browser's answer replaces it.
     /// </summary>
-    private bool _enterSends = true; // FEATURE_FD: browser-detected preference
+    private bool _enterSends = true; // browser-detected preference
     /// <summary>
     /// The DraftKey whose stored draft has already been loaded. It stops the same key from being
     /// reloaded on every render.
@@ -28,18 +28,17 @@ public class ChatInput : ComponentBase, IAsyncDisposable
 
     [Parameter] public string Placeholder { get; set; } = "Write a message…";
     [Parameter] public string KeyboardHintLabel { get; set; } = null!;
-    /// <summary>FEATURE_FD: replaces the single hint once the browser's preference is known — a desktop user is told Enter sends, not "use the send button".</summary>
+    /// <summary>Replaces the single hint once the browser's preference is known — a desktop user is told Enter sends, not "use the send button".</summary>
     [Parameter] public string? EnterSendsLabel { get; set; }
     [Parameter] public string? EnterNewLineLabel { get; set; }
-    /// <summary>FEATURE_FD §17: the model selector and what is connected.</summary>
+    /// <summary>The model selector and what is connected.</summary>
     [Parameter] public string? FooterLabel { get; set; }
     [Parameter] public string SendLabel { get; set; } = "Send";
     [Parameter] public bool Disabled { get; set; }
-    /// <summary>§16 occupancy: the draft is browser state, kept under this key.</summary>
+    /// <summary>The draft is browser state, kept under this key.</summary>
     [Parameter] public string? DraftKey { get; set; }
-    /// <summary>FEATURE_FD: Enter sends / Shift+Enter for a new line — the owner's ask. Null (the
-    /// default) defers to the browser, which is the FEATURE_FD's "browser behavior detection"
-    /// acceptance; an explicit value still wins (tests pin the behaviour).</summary>
+    /// <summary>Enter sends / Shift+Enter for a new line. Null (the default) defers to the browser's
+    /// detected behaviour; an explicit value still wins (tests pin the behaviour).</summary>
     [Parameter] public bool? EnterSends { get; set; }
     [Parameter] public EventCallback<string> OnSend { get; set; }
     [Parameter] public EventCallback OnCancel { get; set; }
@@ -115,7 +114,7 @@ public class ChatInput : ComponentBase, IAsyncDisposable
             __builder.CloseComponent();
             __builder.CloseElement();
         }
-        __builder.AddMarkupContent(39, "<style>\n    .chat-input-container {\n        position: relative;\n        width: 100%;\n    }\n\n    .chat-input-textarea {\n        width: 100%;\n        /* §5: one row at rest, grows to six, then scrolls INSIDE — it never pushes the message list off the screen. */\n        min-height: 44px;\n        max-height: 9.3rem;   /* ≈ 6 rows at 1.5 line-height */\n        field-sizing: content;\n        padding: 12px;\n        padding-right: 56px;   /* room for the send button */\n        border: 1px solid var(--mud-palette-lines-default);\n        border-radius: 4px;\n        background-color: var(--mud-palette-surface);\n        color: var(--mud-palette-text-primary);\n        font-family: inherit;\n        font-size: 0.875rem;\n        line-height: 1.5;\n        resize: none;\n        overflow-y: auto;\n        box-sizing: border-box;\n        transition: border-color 0.2s;\n    }\n\n    .chat-input-textarea:focus {\n        outline: none;\n        border-color: var(--mud-palette-primary);\n    }\n\n    .chat-input-textarea:disabled {\n        opacity: 0.6;\n        cursor: not-allowed;\n    }\n\n    .chat-input-textarea::placeholder {\n        color: var(--mud-palette-text-secondary);\n    }\n\n    .send-button-overlay {\n        position: absolute;\n        right: 8px;\n        bottom: 8px;\n        min-width: 44px;   /* touch target */\n        min-height: 44px;\n        display: flex;\n        align-items: center;\n        justify-content: center;\n    }\n\n    .chat-input-hint,\n    .chat-input-footer { margin-top: 4px; opacity: 0.8; }\n</style>");
+        __builder.AddMarkupContent(39, "<style>\n    .chat-input-container {\n        position: relative;\n        width: 100%;\n    }\n\n    .chat-input-textarea {\n        width: 100%;\n        /* One row at rest, grows to six, then scrolls INSIDE — it never pushes the message list off the screen. */\n        min-height: 44px;\n        max-height: 9.3rem;   /* ≈ 6 rows at 1.5 line-height */\n        field-sizing: content;\n        padding: 12px;\n        padding-right: 56px;   /* room for the send button */\n        border: 1px solid var(--mud-palette-lines-default);\n        border-radius: 4px;\n        background-color: var(--mud-palette-surface);\n        color: var(--mud-palette-text-primary);\n        font-family: inherit;\n        font-size: 0.875rem;\n        line-height: 1.5;\n        resize: none;\n        overflow-y: auto;\n        box-sizing: border-box;\n        transition: border-color 0.2s;\n    }\n\n    .chat-input-textarea:focus {\n        outline: none;\n        border-color: var(--mud-palette-primary);\n    }\n\n    .chat-input-textarea:disabled {\n        opacity: 0.6;\n        cursor: not-allowed;\n    }\n\n    .chat-input-textarea::placeholder {\n        color: var(--mud-palette-text-secondary);\n    }\n\n    .send-button-overlay {\n        position: absolute;\n        right: 8px;\n        bottom: 8px;\n        min-width: 44px;   /* touch target */\n        min-height: 44px;\n        display: flex;\n        align-items: center;\n        justify-content: center;\n    }\n\n    .chat-input-hint,\n    .chat-input-footer { margin-top: 4px; opacity: 0.8; }\n</style>");
     }
 
     /// <summary>
@@ -140,7 +139,7 @@ public class ChatInput : ComponentBase, IAsyncDisposable
             // re-renders only if the answer differs from the current value.
             if (!EnterSends.HasValue)
             {
-                // FEATURE_FD behavior detection: ask the browser.
+                // Behaviour detection: ask the browser.
                 var detected = await _module.InvokeAsync<bool>("enterSends");
                 if (detected != _enterSends)
                 {
@@ -150,7 +149,7 @@ public class ChatInput : ComponentBase, IAsyncDisposable
             }
         }
 
-        // §16: new draft, new text. The OLD key is never touched again.
+        // New draft, new text. The OLD key is never touched again.
         if (DraftKey != null && _loadedDraftFor != DraftKey)
         {
             // Set before the await, so a render that happens while loading does not start a second
@@ -174,7 +173,7 @@ public class ChatInput : ComponentBase, IAsyncDisposable
         await PersistDraft(_inputText);
     }
 
-    // FEATURE_FD composer persistence: survives F5 until sent.
+    // Composer persistence: survives F5 until sent.
     private async Task PersistDraft(string value)
     {
         // Input that arrives before the module has loaded, or without a DraftKey, is not stored.
@@ -185,7 +184,7 @@ public class ChatInput : ComponentBase, IAsyncDisposable
 
     private async Task OnKeyDown(KeyboardEventArgs e)
     {
-        // FEATURE_FD: Enter sends; Shift+Enter falls through to the textarea's default and inserts a
+        // Enter sends; Shift+Enter falls through to the textarea's default and inserts a
         // newline. Sending is click/Enter — never onblur/onchange, so a scroll, focus loss, navigation or
         // pane switch with half-typed text cannot deliver a message nobody decided to send.
         if (e.Key == "Enter" && !e.ShiftKey && _enterSends)

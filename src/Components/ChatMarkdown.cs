@@ -10,7 +10,7 @@ namespace EvraNix.Chat.Components;
 /// <summary>
 /// The one way message bodies become markup. User and agent text has no business carrying markup — there is
 /// no raw html here, no link target it can't host, and the autolink pass turns a pasted url into something
-/// clickable instead of leaving it as #79.
+/// clickable instead of leaving it as plain text.
 /// </summary>
 public static class ChatMarkdown
 {
@@ -40,13 +40,13 @@ public static class ChatMarkdown
     /// <summary>
     /// Every url that can land in an <c>href</c> got here. There is deliberately no <c>javascript:</c> in the
     /// accepted scheme list — that one scheme is the entire reason this gate exists.
-    /// Images (§3) are stricter again: an image URL may never carry a scheme, a host, a protocol-relative path,
+    /// Images are stricter again: an image URL may never carry a scheme, a host, a protocol-relative path,
     /// or a percent-encoded variant of any of those. Bare relative paths (<c>images/foo.png</c>) remain allowed.
     /// </summary>
     public static string SafeUrl(LinkInline link) =>
         (link.IsImage ? IsAllowedImageUrl(link.Url) : IsAllowedUrl(link.Url)) ? link.Url : string.Empty;
 
-    /// <summary>§3 — relative paths only. No scheme, no host, no protocol-relative path, no encoded variant.</summary>
+    /// <summary>Relative paths only. No scheme, no host, no protocol-relative path, no encoded variant.</summary>
     public static bool IsAllowedImageUrl(string? url)
     {
         // Empty or whitespace-only URLs are rejected, so they render with an empty target.
@@ -82,7 +82,7 @@ public static class ChatMarkdown
     }
 
     /// <summary>
-    /// §3 — a leading <c>//</c>, including its percent-encoded forms (<c>%2F%2F</c>, <c>%5C%5C</c> and mixtures
+    /// A leading <c>//</c>, including its percent-encoded forms (<c>%2F%2F</c>, <c>%5C%5C</c> and mixtures
     /// such as <c>%2F/</c>, <c>/%2F</c>, <c>%5C/</c>, <c>/%5C</c>), is protocol-relative. A single <c>/</c> is
     /// allowed; two slashes name another host. Control characters and whitespace are ignored so
     /// <c>" / /"</c> cannot smuggle one through.

@@ -13,6 +13,6 @@ public static class GuidExtensions
         Span<byte> guidBytes = stackalloc byte[16];
         for (int i = 0; i < 16; i++)
             guidBytes[i] = (byte)(hash[i] ^ hash[i + 16]);
-        return new Guid(guidBytes); // 🏆 Guaranteed deterministic
+        return new Guid(guidBytes); // Guaranteed deterministic
     }
 }
