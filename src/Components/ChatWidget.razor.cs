@@ -37,7 +37,7 @@ public partial class ChatWidget
         {
             ChannelId = ChannelId,
             SenderId = SenderId,
-            Content = (Markdown)message
+            Content = message
         });
     }
 
