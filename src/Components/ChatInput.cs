@@ -43,78 +43,78 @@ public class ChatInput : ComponentBase, IAsyncDisposable
     [Parameter] public EventCallback<string> OnSend { get; set; }
     [Parameter] public EventCallback OnCancel { get; set; }
 
-    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
     {
-        __builder.OpenElement(0, "div");
-        __builder.AddAttribute(1, "class", "chat-input-container");
-        __builder.OpenElement(2, "textarea");
-        __builder.AddAttribute(3, "class", "chat-input-textarea");
-        __builder.AddAttribute(4, "placeholder", Placeholder);
-        __builder.AddAttribute(5, "aria-label", Placeholder);
-        __builder.AddAttribute(6, "disabled", Disabled);
-        __builder.AddAttribute(7, "data-chat-composer");
-        __builder.AddAttribute(8, "rows", "1");
-        __builder.AddAttribute(9, "value", _inputText);
+        builder.OpenElement(0, "div");
+        builder.AddAttribute(1, "class", "chat-input-container");
+        builder.OpenElement(2, "textarea");
+        builder.AddAttribute(3, "class", "chat-input-textarea");
+        builder.AddAttribute(4, "placeholder", Placeholder);
+        builder.AddAttribute(5, "aria-label", Placeholder);
+        builder.AddAttribute(6, "disabled", Disabled);
+        builder.AddAttribute(7, "data-chat-composer");
+        builder.AddAttribute(8, "rows", "1");
+        builder.AddAttribute(9, "value", _inputText);
         // Both events tell the renderer what the box holds in the browser, so a later render does not write older
         // text back over keys typed since.
-        __builder.AddAttribute(10, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, OnInput));
-        __builder.SetUpdatesAttributeName("value");
-        __builder.AddAttribute(11, "onkeydown", EventCallback.Factory.Create<KeyboardEventArgs>(this, OnKeyDown));
-        __builder.SetUpdatesAttributeName("value");
+        builder.AddAttribute(10, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, OnInput));
+        builder.SetUpdatesAttributeName("value");
+        builder.AddAttribute(11, "onkeydown", EventCallback.Factory.Create<KeyboardEventArgs>(this, OnKeyDown));
+        builder.SetUpdatesAttributeName("value");
         // The browser keeps Enter's newline out of the box when this is set (chat-panel.js): a preventDefault
         // decided here, after the key went down, would come one key too late.
-        __builder.AddAttribute(12, "data-chat-enter-sends", _enterSends);
-        __builder.AddElementReferenceCapture(13, (__value) => { _textArea = __value; });
-        __builder.CloseElement();
-        __builder.AddMarkupContent(14, "\n\n    ");
-        __builder.OpenElement(15, "div");
-        __builder.AddAttribute(16, "class", "send-button-overlay");
-        __builder.OpenComponent<MudIconButton>(17);
-        __builder.AddComponentParameter(18, "Icon", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M2.01 21L23 12 2.01 3 2 10l15 2-15 2z\"/>"));
-        __builder.AddComponentParameter(19, "Color", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Color>(Color.Primary));
-        __builder.AddComponentParameter(20, "Size", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Size>(Size.Medium));
+        builder.AddAttribute(12, "data-chat-enter-sends", _enterSends);
+        builder.AddElementReferenceCapture(13, (value) => { _textArea = value; });
+        builder.CloseElement();
+        builder.AddMarkupContent(14, "\n\n    ");
+        builder.OpenElement(15, "div");
+        builder.AddAttribute(16, "class", "send-button-overlay");
+        builder.OpenComponent<MudIconButton>(17);
+        builder.AddComponentParameter(18, "Icon", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M2.01 21L23 12 2.01 3 2 10l15 2-15 2z\"/>"));
+        builder.AddComponentParameter(19, "Color", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Color>(Color.Primary));
+        builder.AddComponentParameter(20, "Size", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Size>(Size.Medium));
         // Uses the same test as SendMessage, so the button is never enabled for text that would
         // not be sent.
-        __builder.AddComponentParameter(21, "Disabled", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(Disabled || string.IsNullOrWhiteSpace(_inputText)));
-        __builder.AddComponentParameter(22, "aria-label", SendLabel);
-        __builder.AddComponentParameter(23, "data-chat-send", true);
-        __builder.AddComponentParameter(24, "OnClick", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<MouseEventArgs>>(EventCallback.Factory.Create<MouseEventArgs>(this, SendMessage)));
-        __builder.CloseComponent();
-        __builder.CloseElement();
-        __builder.CloseElement();
+        builder.AddComponentParameter(21, "Disabled", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(Disabled || string.IsNullOrWhiteSpace(_inputText)));
+        builder.AddComponentParameter(22, "aria-label", SendLabel);
+        builder.AddComponentParameter(23, "data-chat-send", true);
+        builder.AddComponentParameter(24, "OnClick", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<MouseEventArgs>>(EventCallback.Factory.Create<MouseEventArgs>(this, SendMessage)));
+        builder.CloseComponent();
+        builder.CloseElement();
+        builder.CloseElement();
 
         // Rendered only if some label is given. A missing mode-specific label falls back to
         // KeyboardHintLabel.
         if (KeyboardHintLabel != null || EnterSendsLabel != null || EnterNewLineLabel != null)
         {
-            __builder.OpenElement(25, "div");
-            __builder.AddAttribute(26, "class", "chat-input-hint");
-            __builder.AddAttribute(27, "data-chat-keyboard-hint", _enterSends ? "enter-sends" : "enter-newline");
-            __builder.OpenComponent<MudText>(28);
-            __builder.AddComponentParameter(29, "Typo", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Typo>(Typo.caption));
-            __builder.AddAttribute(30, "ChildContent", (RenderFragment)((__builder2) =>
+            builder.OpenElement(25, "div");
+            builder.AddAttribute(26, "class", "chat-input-hint");
+            builder.AddAttribute(27, "data-chat-keyboard-hint", _enterSends ? "enter-sends" : "enter-newline");
+            builder.OpenComponent<MudText>(28);
+            builder.AddComponentParameter(29, "Typo", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Typo>(Typo.caption));
+            builder.AddAttribute(30, "ChildContent", (RenderFragment)((textBuilder) =>
             {
-                __builder2.AddContent(31, _enterSends ? (EnterSendsLabel ?? KeyboardHintLabel) : (EnterNewLineLabel ?? KeyboardHintLabel));
+                textBuilder.AddContent(31, _enterSends ? (EnterSendsLabel ?? KeyboardHintLabel) : (EnterNewLineLabel ?? KeyboardHintLabel));
             }));
-            __builder.CloseComponent();
-            __builder.CloseElement();
+            builder.CloseComponent();
+            builder.CloseElement();
         }
 
         if (!string.IsNullOrWhiteSpace(FooterLabel))
         {
-            __builder.OpenElement(32, "div");
-            __builder.AddAttribute(33, "class", "chat-input-footer");
-            __builder.AddAttribute(34, "data-chat-composer-footer");
-            __builder.OpenComponent<MudText>(35);
-            __builder.AddComponentParameter(36, "Typo", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Typo>(Typo.caption));
-            __builder.AddAttribute(37, "ChildContent", (RenderFragment)((__builder2) =>
+            builder.OpenElement(32, "div");
+            builder.AddAttribute(33, "class", "chat-input-footer");
+            builder.AddAttribute(34, "data-chat-composer-footer");
+            builder.OpenComponent<MudText>(35);
+            builder.AddComponentParameter(36, "Typo", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Typo>(Typo.caption));
+            builder.AddAttribute(37, "ChildContent", (RenderFragment)((textBuilder) =>
             {
-                __builder2.AddContent(38, FooterLabel);
+                textBuilder.AddContent(38, FooterLabel);
             }));
-            __builder.CloseComponent();
-            __builder.CloseElement();
+            builder.CloseComponent();
+            builder.CloseElement();
         }
-        __builder.AddMarkupContent(39, "<style>\n    .chat-input-container {\n        position: relative;\n        width: 100%;\n    }\n\n    .chat-input-textarea {\n        width: 100%;\n        /* One row at rest, grows to six, then scrolls INSIDE — it never pushes the message list off the screen. */\n        min-height: 44px;\n        max-height: 9.3rem;   /* ≈ 6 rows at 1.5 line-height */\n        field-sizing: content;\n        padding: 12px;\n        padding-right: 56px;   /* room for the send button */\n        border: 1px solid var(--mud-palette-lines-default);\n        border-radius: 4px;\n        background-color: var(--mud-palette-surface);\n        color: var(--mud-palette-text-primary);\n        font-family: inherit;\n        font-size: 0.875rem;\n        line-height: 1.5;\n        resize: none;\n        overflow-y: auto;\n        box-sizing: border-box;\n        transition: border-color 0.2s;\n    }\n\n    .chat-input-textarea:focus {\n        outline: none;\n        border-color: var(--mud-palette-primary);\n    }\n\n    .chat-input-textarea:disabled {\n        opacity: 0.6;\n        cursor: not-allowed;\n    }\n\n    .chat-input-textarea::placeholder {\n        color: var(--mud-palette-text-secondary);\n    }\n\n    .send-button-overlay {\n        position: absolute;\n        right: 8px;\n        bottom: 8px;\n        min-width: 44px;   /* touch target */\n        min-height: 44px;\n        display: flex;\n        align-items: center;\n        justify-content: center;\n    }\n\n    .chat-input-hint,\n    .chat-input-footer { margin-top: 4px; opacity: 0.8; }\n</style>");
+        builder.AddMarkupContent(39, "<style>\n    .chat-input-container {\n        position: relative;\n        width: 100%;\n    }\n\n    .chat-input-textarea {\n        width: 100%;\n        /* One row at rest, grows to six, then scrolls INSIDE — it never pushes the message list off the screen. */\n        min-height: 44px;\n        max-height: 9.3rem;   /* ≈ 6 rows at 1.5 line-height */\n        field-sizing: content;\n        padding: 12px;\n        padding-right: 56px;   /* room for the send button */\n        border: 1px solid var(--mud-palette-lines-default);\n        border-radius: 4px;\n        background-color: var(--mud-palette-surface);\n        color: var(--mud-palette-text-primary);\n        font-family: inherit;\n        font-size: 0.875rem;\n        line-height: 1.5;\n        resize: none;\n        overflow-y: auto;\n        box-sizing: border-box;\n        transition: border-color 0.2s;\n    }\n\n    .chat-input-textarea:focus {\n        outline: none;\n        border-color: var(--mud-palette-primary);\n    }\n\n    .chat-input-textarea:disabled {\n        opacity: 0.6;\n        cursor: not-allowed;\n    }\n\n    .chat-input-textarea::placeholder {\n        color: var(--mud-palette-text-secondary);\n    }\n\n    .send-button-overlay {\n        position: absolute;\n        right: 8px;\n        bottom: 8px;\n        min-width: 44px;   /* touch target */\n        min-height: 44px;\n        display: flex;\n        align-items: center;\n        justify-content: center;\n    }\n\n    .chat-input-hint,\n    .chat-input-footer { margin-top: 4px; opacity: 0.8; }\n</style>");
     }
 
     /// <summary>
