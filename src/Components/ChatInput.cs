@@ -70,15 +70,15 @@ public class ChatInput : ComponentBase, IAsyncDisposable
         builder.OpenElement(15, "div");
         builder.AddAttribute(16, "class", "send-button-overlay");
         builder.OpenComponent<MudIconButton>(17);
-        builder.AddComponentParameter(18, "Icon", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<string>("<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M2.01 21L23 12 2.01 3 2 10l15 2-15 2z\"/>"));
-        builder.AddComponentParameter(19, "Color", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Color>(Color.Primary));
-        builder.AddComponentParameter(20, "Size", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Size>(Size.Medium));
+        builder.AddComponentParameter(18, "Icon", "<path d=\"M0 0h24v24H0z\" fill=\"none\"/><path d=\"M2.01 21L23 12 2.01 3 2 10l15 2-15 2z\"/>");
+        builder.AddComponentParameter(19, "Color", Color.Primary);
+        builder.AddComponentParameter(20, "Size", Size.Medium);
         // Uses the same test as SendMessage, so the button is never enabled for text that would
         // not be sent.
-        builder.AddComponentParameter(21, "Disabled", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<bool>(Disabled || string.IsNullOrWhiteSpace(_inputText)));
+        builder.AddComponentParameter(21, "Disabled", Disabled || string.IsNullOrWhiteSpace(_inputText));
         builder.AddComponentParameter(22, "aria-label", SendLabel);
         builder.AddComponentParameter(23, "data-chat-send", true);
-        builder.AddComponentParameter(24, "OnClick", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<MouseEventArgs>>(EventCallback.Factory.Create<MouseEventArgs>(this, SendMessage)));
+        builder.AddComponentParameter(24, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, SendMessage));
         builder.CloseComponent();
         builder.CloseElement();
         builder.CloseElement();
@@ -91,7 +91,7 @@ public class ChatInput : ComponentBase, IAsyncDisposable
             builder.AddAttribute(26, "class", "chat-input-hint");
             builder.AddAttribute(27, "data-chat-keyboard-hint", _enterSends ? "enter-sends" : "enter-newline");
             builder.OpenComponent<MudText>(28);
-            builder.AddComponentParameter(29, "Typo", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Typo>(Typo.caption));
+            builder.AddComponentParameter(29, "Typo", Typo.caption);
             builder.AddAttribute(30, "ChildContent", (RenderFragment)((textBuilder) =>
             {
                 textBuilder.AddContent(31, _enterSends ? (EnterSendsLabel ?? KeyboardHintLabel) : (EnterNewLineLabel ?? KeyboardHintLabel));
@@ -106,7 +106,7 @@ public class ChatInput : ComponentBase, IAsyncDisposable
             builder.AddAttribute(33, "class", "chat-input-footer");
             builder.AddAttribute(34, "data-chat-composer-footer");
             builder.OpenComponent<MudText>(35);
-            builder.AddComponentParameter(36, "Typo", Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Typo>(Typo.caption));
+            builder.AddComponentParameter(36, "Typo", Typo.caption);
             builder.AddAttribute(37, "ChildContent", (RenderFragment)((textBuilder) =>
             {
                 textBuilder.AddContent(38, FooterLabel);
